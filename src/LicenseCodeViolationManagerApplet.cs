@@ -1602,10 +1602,10 @@ namespace Welririx.CDR.BusinessLicense
 					}
 					
 					int nLinkExists = doesInspLinkExist(nKey, (String) GetStateValue(m_groupInGrid));
-					// The update goes ahead when the link lookup returns 1 or less, or returns
-					// this row's own link key, so an unchanged row is not rejected as its own
+					// The update goes ahead when the type has no link to the group (0), or the
+					// link found is this row's own, so an unchanged row is not rejected as its own
 					// duplicate.
-					if (nLinkExists <= 1 || nLinkExists == inspCVGroup.InspectionTypeCodeViolationGroupKey)
+					if (nLinkExists < 1 || nLinkExists == inspCVGroup.InspectionTypeCodeViolationGroupKey)
 					{
 						// it wasnt updated by the popup therefore it is the same 
 						// and do not update it.
@@ -1965,10 +1965,10 @@ namespace Welririx.CDR.BusinessLicense
 					}
 
 					int nLinkExists = doesReviewLinkExist(nKey, (String) GetStateValue(m_groupInGrid));
-					// The update goes ahead when the link lookup returns 1 or less, or returns
-					// this row's own link key, so an unchanged row is not rejected as its own
+					// The update goes ahead when the type has no link to the group (0), or the
+					// link found is this row's own, so an unchanged row is not rejected as its own
 					// duplicate.
-					if (nLinkExists <= 1 || nLinkExists == revCVGroup.ReviewTypeCodeViolationGroupKey)
+					if (nLinkExists < 1 || nLinkExists == revCVGroup.ReviewTypeCodeViolationGroupKey)
 					{
 						// it wasnt updated by the popup therefore it is the same 
 						// and do not update it.

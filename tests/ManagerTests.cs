@@ -156,6 +156,8 @@ namespace Welririx.CDR.BusinessLicense.Tests
       Assert.Equal("2027-01-01", Scalar("SELECT ExpireDate FROM InspectionTypeCodeViolationGroup WHERE InspectionTypeCodeViolationGroupKey = 1"));
 
       Sql("INSERT INTO InspectionType (Code, LicenseType) VALUES ('SMOKE', 1)");
+      string shown = Run("edit grInspTypes 2", "cell grInspTypes!gcInspectionType", "pick 0", "save grInspTypes");
+      Assert.Contains("validation grInspTypes!gcInspectionType: Invalid Inspection Type", shown);
       Run("edit grInspTypes 2", "cell grInspTypes!gcInspectionType", "pick 2", "save grInspTypes");
       Assert.Equal(4L, Scalar("SELECT InspectionType FROM InspectionTypeCodeViolationGroup WHERE InspectionTypeCodeViolationGroupKey = 2"));
 
