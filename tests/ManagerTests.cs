@@ -1,5 +1,7 @@
 namespace Welririx.CDR.BusinessLicense.Tests
 {
+  using System.Collections;
+  using System.Linq;
   using System.Text.RegularExpressions;
   using Xunit;
 
@@ -176,14 +178,7 @@ namespace Welririx.CDR.BusinessLicense.Tests
 
       shown = Run("pick 0");
       Assert.Contains("0:  | LIQ | BAR |  | ", shown);
-      Assert.Equal(3, Host.User.Session["LicenseCodeViolationManagerApplet#" + InstanceNumber() + ".TypeKey"]);
-    }
-
-    int InstanceNumber()
-    {
-      foreach (string key in Host.User.Session.Keys)
-        if (key.StartsWith("LicenseCodeViolationManagerApplet#")) return int.Parse(key.Split('#', '.')[1]);
-      return 0;
+      Assert.Equal(3, Host.User.Session.Cast<DictionaryEntry>().Single(e => ((string)e.Key).EndsWith(".TypeKey")).Value);
     }
 
     [Fact]
