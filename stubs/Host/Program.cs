@@ -143,7 +143,7 @@ namespace Welririx.Host
     static IEnumerable<ViewControl> Controls(VisualApplet active) => active.OpenViews.SelectMany(v => v.AllControls);
 
     static T Control<T>(VisualApplet active, string id) where T : ViewControl =>
-      Controls(active).OfType<T>().FirstOrDefault(c => c.ID == id) ?? throw new ArgumentException("No " + typeof(T).Name + " " + id + " is open.");
+      active.FindControl(id) as T ?? throw new ArgumentException("No " + typeof(T).Name + " " + id + " is open.");
 
     static GridState.GridRow Row(Grid grid, string key) =>
       grid.Rows.FirstOrDefault(r => Converter.CastToString(r.Key) == key) ?? throw new ArgumentException("No row " + key + " in " + grid.ID + ".");

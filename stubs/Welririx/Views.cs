@@ -64,12 +64,8 @@ namespace Welririx.UI.ControlHelpers
       foreach (ViewControl control in view.AllControls.ToList())
       {
         if (control is Grid grid && grid.Bind != null) grid.LoadRows();
-        else if (IsValueBind(control))
-        {
-          string id = control.Bind.Substring(0, control.Bind.IndexOf('.'));
-          object component = applet.CompList.GetByID(id);
-          if (component != null) control.Value = PropertyPath.Get(component, control.Bind.Substring(id.Length + 1));
-        }
+        else if (IsValueBind(control) && Bound(control, out string path) is object component)
+          control.Value = PropertyPath.Get(component, path);
       }
       return view;
     }
@@ -78,10 +74,15 @@ namespace Welririx.UI.ControlHelpers
     public static void Save(View view)
     {
       foreach (ViewControl control in view.AllControls.Where(IsValueBind))
-      {
-        string id = control.Bind.Substring(0, control.Bind.IndexOf('.'));
-        (view.Applet.CompList.GetByID(id) as IBusinessComponent)?.SetProperty(control.Bind.Substring(id.Length + 1), control.Value);
-      }
+        (Bound(control, out string path) as IBusinessComponent)?.SetProperty(path, control.Value);
+    }
+
+    /// <summary>The component of a CompListId.Property bind (null when CompList lacks it), and the property's path.</summary>
+    static object Bound(ViewControl control, out string path)
+    {
+      string id = control.Bind.Substring(0, control.Bind.IndexOf('.'));
+      path = control.Bind.Substring(id.Length + 1);
+      return control.View.Applet.CompList.GetByID(id);
     }
 
     static bool IsValueBind(ViewControl control) =>
