@@ -117,7 +117,7 @@ namespace Welririx.CDR.BusinessLicense.Tests
     public void UpdatingAndDeletingCodeViolations()
     {
       OpenManager();
-      Sql("INSERT INTO CodeViolation (Code, CodeViolationGroup) VALUES ('F-2', 'FIRE'), ('F-3', 'FIRE')");
+      Sql("INSERT INTO CodeViolation (Code, CodeViolationGroup) VALUES ('F-2', 'FIRE'), ('F-3', 'FIRE'), ('F-4', 'FIRE')");
       Sql("INSERT INTO ReviewProblem (CodeViolation) VALUES ('F-3')");
       string shown = Run("select CCAT_FIRE", "edit grCVTypes F-2 gcDescription=Extinguisher missing;gcEffDate=2026-03-01", "save grCVTypes");
       Assert.Contains("1: F-2 |  |  | Extinguisher missing |  | 2026-03-01", shown);
@@ -127,9 +127,10 @@ namespace Welririx.CDR.BusinessLicense.Tests
       Sql("INSERT INTO InspectionCodeViolation (CodeViolation) VALUES ('F-1')");
       Assert.Contains("Could not delete Code Violation F-1", Run("remove grCVTypes F-1", "save grCVTypes"));
 
-      shown = Run("remove grCVTypes F-2", "save grCVTypes");
+      shown = Run("remove grCVTypes F-2", "remove grCVTypes F-4", "save grCVTypes");
       Assert.DoesNotContain("F-2", shown);
-      Assert.Equal(2L, Scalar("SELECT COUNT(*) FROM CodeViolation"));
+      Assert.DoesNotContain("F-4", shown);
+      Assert.Equal(0L, Scalar("SELECT COUNT(*) FROM CodeViolation WHERE Code IN ('F-2', 'F-4')"));
     }
 
     [Fact]
@@ -163,8 +164,8 @@ namespace Welririx.CDR.BusinessLicense.Tests
       Run("edit grInspTypes 2", "cell grInspTypes!gcInspectionType", "pick 2", "save grInspTypes");
       Assert.Equal(4L, Scalar("SELECT InspectionType FROM InspectionTypeCodeViolationGroup WHERE InspectionTypeCodeViolationGroupKey = 2"));
 
-      Run("remove grInspTypes 1", "save grInspTypes");
-      Assert.Equal(1L, Scalar("SELECT COUNT(*) FROM InspectionTypeCodeViolationGroup"));
+      Run("remove grInspTypes 1", "remove grInspTypes 2", "save grInspTypes");
+      Assert.Equal(0L, Scalar("SELECT COUNT(*) FROM InspectionTypeCodeViolationGroup"));
     }
 
     [Fact]

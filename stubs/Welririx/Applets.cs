@@ -97,12 +97,17 @@ namespace Welririx.UI.Web
       catch (TargetInvocationException e) { throw e.InnerException; }
     }
 
-    /// <summary>Saves a grid: its deleted keys to its DeleteRule, its added rows to its AddRule or AddGridRows, its updated rows to UpdateGridRows.</summary>
+    /// <summary>Saves a grid: each deleted key to its DeleteRule, that key first; its added rows to its AddRule or AddGridRows; its updated rows to UpdateGridRows.</summary>
     public Result SaveGrid(Grid grid)
     {
       GridState state = grid.State;
       Result result = Result.Success;
-      if (state.DeletedKeys.Count > 0) result += RaiseRule(grid.DeleteRule);
+      foreach (object key in state.DeletedKeys.ToArray())
+      {
+        state.DeletedKeys.Remove(key);
+        state.DeletedKeys.Insert(0, key);
+        result += RaiseRule(grid.DeleteRule);
+      }
       if (state.AddedRows.Count > 0) result += grid.AddRule != null ? RaiseRule(grid.AddRule) : AddGridRows(state);
       if (state.UpdatedRows.Count > 0) result += UpdateGridRows(state, grid.Bind);
       state.DeletedKeys.Clear();
