@@ -41,6 +41,10 @@ namespace Welririx.Core.Business
 
     protected PropertyInfo Property(string column) => PropertyPath.Find(GetType(), column);
 
+    /// <summary>"column" = @p0, "column" = @p1 ...: each column set equal to the parameter of its place, joined by the separator.</summary>
+    protected static string EqualToParameters(IEnumerable<string> columns, string separator) =>
+      string.Join(separator, columns.Select((c, i) => DBProvider.Quote(c) + " = @p" + i));
+
     public abstract void Clear();
 
     public Result BeginTransaction() => Provider.BeginTransaction();
@@ -92,8 +96,8 @@ namespace Welririx.Core.Business
     {
       IsLoaded = false;
       if (columns.Length == 0) return Result.NoDataFound;
-      DataTable rows = Provider.Query("SELECT * FROM " + DBProvider.Quote(TableName) + " WHERE "
-        + string.Join(" AND ", columns.Select((c, i) => DBProvider.Quote(c) + " = @p" + i)), columns.Select(ColumnValue).ToArray());
+      DataTable rows = Provider.Query("SELECT * FROM " + DBProvider.Quote(TableName) + " WHERE " + EqualToParameters(columns, " AND "),
+        columns.Select(ColumnValue).ToArray());
       return rows.Rows.Count == 0 ? Result.NoDataFound : Fill(rows.Rows[0]);
     }
 
@@ -131,7 +135,7 @@ namespace Welririx.Core.Business
     {
       TableInfo table = Table;
       List<string> columns = table.Columns.Where(c => Property(c) != null && c != table.Key).ToList();
-      return Run("UPDATE " + DBProvider.Quote(TableName) + " SET " + string.Join(", ", columns.Select((c, i) => DBProvider.Quote(c) + " = @p" + i))
+      return Run("UPDATE " + DBProvider.Quote(TableName) + " SET " + EqualToParameters(columns, ", ")
         + " WHERE " + DBProvider.Quote(table.Key) + " = @p" + columns.Count, columns.Select(ColumnValue).Concat(new[] { KeyValue }).ToArray());
     }
 
@@ -171,7 +175,7 @@ namespace Welririx.Core.Business
       TableInfo table = Table;
       List<string> filters = table.Columns.Where(c => Property(c) != null && !"".Equals(Property(c).GetValue(this) ?? "")).ToList();
       DataTable rows = Provider.Query("SELECT * FROM " + DBProvider.Quote(TableName)
-        + (filters.Count == 0 ? "" : " WHERE " + string.Join(" AND ", filters.Select((c, i) => DBProvider.Quote(c) + " = @p" + i)))
+        + (filters.Count == 0 ? "" : " WHERE " + EqualToParameters(filters, " AND "))
         + " ORDER BY " + DBProvider.Quote(table.Key), filters.Select(c => Property(c).GetValue(this)).ToArray());
       foreach (DataRow row in rows.Rows)
       {
