@@ -121,12 +121,14 @@ namespace Welririx.Host
         case "search":
           return Search(active).Search();
         case "pick":
+          GridState results = Search(active).ResultGrid.State;
           Result picked = Search(active).Pick(rest.Split(',').Select(int.Parse).ToArray());
-          if (Search(active).ResultGrid.State.SelectedRows.Count > 0) output.WriteLine("picked: " + Converter.CastToString(Search(active).ResultGrid.State.SelectedKey));
+          if (results.SelectedRows.Count > 0) output.WriteLine("picked: " + Converter.CastToString(results.SelectedKey));
           return picked;
         case "cancel":
-          Search(active).ResultGrid.State.SelectedRows.Clear();
-          return active.Close(Search(active).ResultGrid.State);
+          GridState cancelled = Search(active).ResultGrid.State;
+          cancelled.SelectedRows.Clear();
+          return active.Close(cancelled);
         case "show":
           return Result.Success;
         case "close":
