@@ -901,7 +901,7 @@ namespace Welririx.CDR.BusinessLicense
 
 					if (cvType != null && cvTypeColl != null)
 					{
-						if (gridState != null || gridState.AddedRows.Count > 0)
+						if (gridState != null && gridState.AddedRows.Count > 0)
 						{
 							result = cvType.BeginTransaction();
 
@@ -1121,7 +1121,7 @@ namespace Welririx.CDR.BusinessLicense
                 
 					if (cvType != null && cvTypeColl != null)
 					{
-						if (gridState != null || gridState.UpdatedRows.Count > 0)
+						if (gridState != null && gridState.UpdatedRows.Count > 0)
 						{
 							result = cvType.BeginTransaction();
 							try
@@ -1515,6 +1515,7 @@ namespace Welririx.CDR.BusinessLicense
 									// One unresolved row makes the whole batch roll back below.
 									result = Result.NoDataFound;
 									OpenMessageBox("Unable to load Inspection type " + row.Cells["gcInspectionType"].Value + " with license type " + row.Cells["gcLicenseType"].Value + ".");
+									break;
 								}
 							}
 
@@ -1878,6 +1879,7 @@ namespace Welririx.CDR.BusinessLicense
 									// One unresolved row makes the whole batch roll back below.
 									result = Result.NoDataFound;
 									OpenMessageBox("Unable to load Review type " + row.Cells["gcReviewType"].Value + " with application type " + row.Cells["gcLicenseType"].Value + ".");
+									break;
 								}
 							}
 

@@ -203,9 +203,7 @@ using Welririx.UI.ControlHelpers;
 
             // now generate the data source
             blockResult = dsSet.Init(customSchema, this.CurrentUser.GetProvider());
-            // This tests result, which is still Success at this point, not the outcome of
-            // dsSet.Init.
-            if (result.IsSuccess)
+            if (blockResult.IsSuccess)
             {
               DataSetPager dspCodes = null;
               blockResult = dsSet.Select_AsSingleTable(voCols, subWheres, null, ref dspCodes);

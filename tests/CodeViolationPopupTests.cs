@@ -75,6 +75,7 @@ namespace Welririx.CDR.BusinessLicense.Tests
       Assert.Contains("0: O-1", shown);
       Assert.DoesNotContain("1: ", shown);
       Assert.DoesNotContain("0: ", OpenPopup("true", "Inspection", "2"));
+      Assert.Contains("message: Unable to intialize the data source.", OpenPopup("true", "License", "1"));
     }
 
     [Fact]

@@ -145,6 +145,8 @@ namespace Welririx.CDR.BusinessLicense.Tests
       shown = Run("add grInspTypes gcLicenseType=BL;gcInspectionType=HEALTH", "add grInspTypes gcLicenseType=LIQ;gcInspectionType=FIRE-I", "save grInspTypes");
       Assert.Contains("Unable to load Inspection type FIRE-I with license type LIQ.", shown);
       Assert.Equal(1L, Scalar("SELECT COUNT(*) FROM InspectionTypeCodeViolationGroup"));
+      Run("add grInspTypes gcLicenseType=LIQ;gcInspectionType=FIRE-I", "add grInspTypes gcLicenseType=BL;gcInspectionType=HEALTH", "save grInspTypes");
+      Assert.Equal(1L, Scalar("SELECT COUNT(*) FROM InspectionTypeCodeViolationGroup"));
 
       shown = Run("add grInspTypes gcLicenseType=BL", "cell grInspTypes!gcInspectionType", "pick 1", "save grInspTypes");
       Assert.Contains("1: 2 | BL | HEALTH |  | ", shown);
@@ -190,7 +192,8 @@ namespace Welririx.CDR.BusinessLicense.Tests
       string shown = Run("select PCAT_FIRE", "add grReviewTypes gcLicenseType=BL;gcReviewType=ZON", "save grReviewTypes");
       Assert.Contains("0: 1 | BL | ZON |  | ", shown);
       Assert.Contains("already exists in this Code Violation Group", Run("add grReviewTypes gcLicenseType=BL;gcReviewType=ZON", "save grReviewTypes"));
-      Assert.Contains("Unable to load Review type NONE", Run("add grReviewTypes gcLicenseType=BL;gcReviewType=NONE", "save grReviewTypes"));
+      Assert.Contains("Unable to load Review type NONE", Run("add grReviewTypes gcLicenseType=BL;gcReviewType=NONE", "add grReviewTypes gcLicenseType=BL;gcReviewType=SIGN", "save grReviewTypes"));
+      Assert.Equal(1L, Scalar("SELECT COUNT(*) FROM ReviewTypeCodeViolationGroup"));
 
       shown = Run("edit grReviewTypes 1 gcEffDate=2026-05-01", "cell grReviewTypes!gcReviewType");
       Assert.Contains("0: ZON |  | 1", shown);
