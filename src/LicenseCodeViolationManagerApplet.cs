@@ -354,12 +354,10 @@ namespace Welririx.CDR.BusinessLicense
 					//popup for Inspection types or Review Type
 					if(source.EndsWith("gcInspectionType") || source.EndsWith("gcReviewType"))
 					{
-						if(((System.Collections.CollectionBase)gs.SelectedRows).Count > 0)
+						if(gs.SelectedRows.Count > 0)
 						{
-							GridState.GridRow row;
-							foreach(GridState.GridRow selectedRow in gs.SelectedRows)
+							foreach(GridState.GridRow row in gs.SelectedRows)
 							{
-								row  = selectedRow as GridState.GridRow;
 								foreach(GridState.GridCell cell in row.Cells)
 								{
 									if(cell.Column.Bind.EndsWith("TypeKey"))
@@ -908,13 +906,10 @@ namespace Welririx.CDR.BusinessLicense
 							// the loop below will fetch all the rows 
 							try
 							{
-								GridState.GridRow row;
-								String sProperty, sCode, sCodeVioGroup;
+								String sProperty, sCode;
 
-								foreach(GridState.GridRow selectedrow in gridState.AddedRows)
+								foreach(GridState.GridRow row in gridState.AddedRows)
 								{                                
-									row  =  selectedrow as GridState.GridRow;
-
 									// iterate through cells
 									sCode = row.Cells["gcCode"].Value.ToString();
 									sCode = sCode.Trim();
@@ -1128,11 +1123,9 @@ namespace Welririx.CDR.BusinessLicense
 							{
 								if (result.IsSuccess)
 								{
-									GridState.GridRow row;
 									String sCode, sProperty;
-									foreach(GridState.GridRow selectedrow in gridState.UpdatedRows)
+									foreach(GridState.GridRow row in gridState.UpdatedRows)
 									{
-										row  =  selectedrow as GridState.GridRow;
 										sCode = row.Cells["gcCode"].Value.ToString();
 										cvType.Code = sCode;
 										result = cvType.Load();
